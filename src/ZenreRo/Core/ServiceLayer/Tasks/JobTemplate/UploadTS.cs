@@ -1,0 +1,165 @@
+using ZenreRo;
+using ZenreRo.Client.Repositories;
+using ZenreRo.Core.Contracts.JobTemplate;
+using ZenreRo.Core.Contracts.Request;
+using ZenreRo.Core.CQRS;
+using ZenreRo.Core.DomainModel;
+using ZenreRo.Core.DTO.JobTemplate;
+using ZenreRo.Core.Excel.Validators;
+using ZenreRo.Core.Repositories;
+using ZenreRo.Core.ServiceLayer;
+using ZenreRo.Core.ServiceLayer.Entities;
+using ZenreRo.Core.ServiceLayer.UtilityServices;
+using ZenreRo.Doc.DomainModel;
+using ZenreRo.Doc.Repositories;
+using ZenreRo.Doc.Repositories.CQRS;
+using ZenreRo.Enum;
+using ZenreRo.Mappers;
+using LANTEVIA.Libraries.DomainDriven.CQRS;
+using LANTEVIA.Libraries.Results;
+using LANTEVIA.Libraries.Types;
+using System;
+using System.Collections.Generic;
+
+namespace ZenreRo.Core.ServiceLayer.Tasks.JobTemplate
+{
+    /// <summary>
+    /// Stores an uploaded job template spreadsheet once the whole workbook passes validation, and
+    /// marks the matching template download as complete.
+    /// </summary>
+    public class UploadTS : BaseTS, IUploadTS
+    {
+        private string _ZenreRoCoreConnectionString;
+        private string _ZenreRoClientConnectionString;
+        private string _ZenreRoDocConnectionString;
+        private IWorkBookValidator _jtValidator;
+        private IJobTemplateDownloadES _jtdES;
+        private ZenreRo.Core.Repository.IRepository<JobTemplateDownload> _jtdRepo;
+        private IWriter<ReportFile> _rfWriter;
+        private ICoreUnitOfWork _core_UnitOfWork;
+        private IClientUnitOfWork _client_UnitOfWork;
+        private IDocUnitOfWork _doc_UnitOfWork;
+        private dtoMapper _dtoMapper;
+
+        /// <summary>
+        /// With this constructor the unit-of-work fields stay null, so Upload reaches
+        /// _core_UnitOfWork only through a null reference.
+        /// </summary>
+        public UploadTS(IWriter<ReportFile> rfWriter, IJobTemplateDownloadES jtdES, IAuthorizationUS authUS)
+            : base(authUS)
+        {
+            _jtdES = jtdES;
+            _rfWriter = rfWriter;
+            _dtoMapper = new dtoMapper();
+        }
+
+        public UploadTS(string ZenreRoCoreConnectionString, string ZenreRoClientConnectionString, string ZenreRoDocConnectionString, IAuthorizationUS authUS)
+            : base(authUS)
+        {
+            initilialise(ZenreRoCoreConnectionString, ZenreRoClientConnectionString, ZenreRoDocConnectionString);
+        }
+
+        public UploadTS(string ZenreRoCoreConnectionString, string ZenreRoClientConnectionString, string ZenreRoDocConnectionString)
+            : base(ZenreRoCoreConnectionString)
+        {
+            initilialise(ZenreRoCoreConnectionString, ZenreRoClientConnectionString, ZenreRoDocConnectionString);
+        }
+
+        /// <summary>
+        /// Each database gets its own unit of work; the download repository and the report-file
+        /// writer are bound to the core and doc units respectively.
+        /// </summary>
+        private void initilialise(string ZenreRoCoreConnectionString, string ZenreRoClientConnectionString, string ZenreRoDocConnectionString)
+        {
+            _ZenreRoCoreConnectionString = ZenreRoCoreConnectionString;
+            _ZenreRoClientConnectionString = ZenreRoClientConnectionString;
+            _ZenreRoDocConnectionString = ZenreRoDocConnectionString;
+
+            _core_UnitOfWork = new CoreUnitOfWork(_ZenreRoCoreConnectionString);
+            _client_UnitOfWork = new ClientUnitOfWork(_ZenreRoClientConnectionString);
+            _doc_UnitOfWork = new DocUnitOfWork(_ZenreRoDocConnectionString);
+
+            _jtdRepo = new ZenreRo.Core.Repositories.Repository<JobTemplateDownload>(_core_UnitOfWork);
+            _jtdES = new ZenreRo.Core.ServiceLayer.Entities.JobTemplateDownloadES(_jtdRepo);
+            _dtoMapper = new dtoMapper();
+            _rfWriter = new ZenreRo.Doc.Repositories.CQRS.Writer<ZenreRo.Doc.DomainModel.ReportFile>(new ZenreRo.Doc.Repositories.Repository<ZenreRo.Doc.DomainModel.ReportFile>(_doc_UnitOfWork));
+        }
+
+        public IResult<JobTemplateUploadResult> Upload(SingleFile requestModel)
+        {
+            var result = new JobTemplateUploadResult();
+            var validationResult = new JobTemplateValidationResult();
+            Result<JobTemplateUploadResult> returnResult;
+
+            // An empty list is passed as the required-permissions set; when authorization fails
+            // the result is returned with no errors and a default status.
+            if (this.authorize(new List<int>(), requestModel))
+            {
+                //Apply Validator
+                var settings = new ZenreRo.Core.Excel.Validators.JobTemplate.settings() { bytes = requestModel.bytes, fileName = requestModel.fileName, checkFileName = true };
+                // The validator is built per call because its settings carry this request's bytes
+                // and file name.
+                _jtValidator = new ZenreRo.Core.Excel.Validators.JobTemplate(settings);
+                validationResult = _jtValidator.Validate();
+
+                if (validationResult.Status) //whole file validaton passed
+                {
+                    // One timestamp is shared by the status change and the stored file so both
+                    // records carry the same time.
+                    DateTime sd = DateTime.Now;
+
+                    // The template download is found by the guid the validator read out of the
+                    // workbook, not by anything in the request.
+                    ZenreRo.Core.DomainModel.JobTemplateDownload thisJobTemplateDownload = this._jtdES.GetByGuid(validationResult.guid);
+                    if (thisJobTemplateDownload != null)
+                    {
+                        // This status change is only tracked in the core unit of work; it reaches
+                        // the database only if the core commit below runs.
+                        _jtdES.updateStatus(thisJobTemplateDownload, JobTemplateDownloadStatus.Complete, sd, requestModel.UserId);
+
+                        ZenreRo.Doc.DomainModel.ReportFile thisReportFile = new ZenreRo.Doc.DomainModel.ReportFile()
+                        {
+                            InsertedDate = sd,
+                            InsertedBy = requestModel.UserId,
+                            ReportData = requestModel.bytes,
+                            Status = true
+                        };
+
+                        // The file is committed to the doc database first so its generated ID
+                        // exists before it is linked to the download record.
+                        this._rfWriter.Add(thisReportFile);
+                        // A commit returning zero rows counts as failure even if no exception was
+                        // raised.
+                        if (this._rfWriter.UnitOfWork.Commit().Return > 0) //BinaryStore was saved
+                        {
+                            // The two databases commit separately, so if this core commit fails
+                            // the stored file remains without a linked download.
+                            thisJobTemplateDownload.UploadBinaryID = thisReportFile.ID;
+                            result.Status = _core_UnitOfWork.Commit().Succeed;
+                        }
+                        else
+                        {
+                            result.ErrorMessages.Add("Binary Save Error", "The Uploaded file could not be saved to the database");
+                            // Rolling back discards the pending Complete status so the download is
+                            // not marked finished without a stored file.
+                            var commitResult = _core_UnitOfWork.Rollback().Succeed;
+                        }
+                    }
+                    else
+                    {
+                        result.ErrorMessages.Add("Template Ref Error", "The Uploaded Template could not be found");
+                        var commitResult = _core_UnitOfWork.Rollback().Succeed;
+                    }
+                }
+                else
+                {
+                    //map validation-result errors to result errors
+                    _dtoMapper.mapErrors(validationResult, result);
+                }
+            }
+
+            returnResult = new Result<JobTemplateUploadResult>().SetReturnValue(result);
+            return returnResult;
+        }
+    }
+}
