@@ -177,8 +177,8 @@ namespace EasyLink.Core.ServiceLayer.Contractor
             }
 
 
-            ((System.Data.Entity.DbContext)_core_unitOfWork).Dispose();
-            ((System.Data.Entity.DbContext)_client_unitOfWork).Dispose();
+            ((Microsoft.EntityFrameworkCore.DbContext)_core_unitOfWork).Dispose();
+            ((Microsoft.EntityFrameworkCore.DbContext)_client_unitOfWork).Dispose();
 
             return rtn;
         }

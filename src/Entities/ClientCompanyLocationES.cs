@@ -1,6 +1,6 @@
 using EasyLink.Client.DomainModel;
 using LANTEVIA.Libraries.DomainDriven;
-using System.Data.Entity;
+using Microsoft.EntityFrameworkCore;
 using System.Linq;
 using System.Linq.Expressions;
 using EasyLink.Core.Repository;

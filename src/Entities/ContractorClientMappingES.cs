@@ -1,7 +1,7 @@
 using EasyLink.Client.DomainModel;
 using EasyLink.Core.Repository;
 using System.Collections.Generic;
-using System.Data.Entity;
+using Microsoft.EntityFrameworkCore;
 using System.Linq;
 using System.Linq.Expressions;
 

@@ -1,7 +1,7 @@
 using EasyLink.Core.DomainModel;
 using EasyLink.Core.Repository;
 using LANTEVIA.Libraries.DomainDriven;
-using System.Data.Entity;
+using Microsoft.EntityFrameworkCore;
 using System.Linq;
 namespace EasyLink.Core.ServiceLayer.Entities
 {

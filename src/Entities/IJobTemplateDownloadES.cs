@@ -1,6 +1,7 @@
 using EasyLink.Core.Contracts.Request;
 using EasyLink.Core.DomainModel;
 using EasyLink.Enum;
+using JobTemplateDownloadStatus = EasyLink.Enum.JobTemplateDownloadStatus;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -8,7 +8,7 @@ namespace EasyLink.Core.ServiceLayer.Entities
     using EasyLink.Core.Contracts.Request;
     using Enum = EasyLink.Enum;
     using Newtonsoft.Json;
-    using System.Data.Entity;
+    using Microsoft.EntityFrameworkCore;
 
     public class JobTemplateDownloadES : BaseES<JobTemplateDownload>, IJobTemplateDownloadES
     {
@@ -43,12 +43,12 @@ namespace EasyLink.Core.ServiceLayer.Entities
         }
 
         /// <summary>
-        /// Picks the oldest rows in the 发布完成 status by ascending ID, at most batchSize of them, so
+        /// Picks the oldest rows in the Complete status by ascending ID, at most batchSize of them, so
         /// repeated calls work through the backlog in insertion order.
         /// </summary>
         public IList<JobTemplateDownload> GetUploadsToValidate(int batchSize)
         {
-            return _repo.Query().Where(x => x.StatusId == (int)EasyLink.Enum.JobTemplateDownloadStatus.发布完成).OrderBy(x => x.ID).Take(batchSize).ToList();
+            return _repo.Query().Where(x => x.StatusId == (int)EasyLink.Enum.JobTemplateDownloadStatus.Complete).OrderBy(x => x.ID).Take(batchSize).ToList();
         }
         /// <summary>
         /// Sets the current status and appends a matching history row, so the two always agree;
@@ -66,7 +66,7 @@ namespace EasyLink.Core.ServiceLayer.Entities
         }
 
         /// <summary>
-        /// Builds an unsaved row in the 已导出 status with the whole request model stored as JSON in
+        /// Builds an unsaved row in the Downloaded status with the whole request model stored as JSON in
         /// settings, plus the first history entry.
         /// </summary>
         public JobTemplateDownload Add(Guid dlGuid, TemplateModel requestModel)
@@ -79,22 +79,22 @@ namespace EasyLink.Core.ServiceLayer.Entities
                 InsertedByDate = now,
                 InsertedById = requestModel.UserId,
                 settings = JsonConvert.SerializeObject(requestModel),
-                StatusId = (int)EasyLink.Enum.JobTemplateDownloadStatus.已导出,
+                StatusId = (int)EasyLink.Enum.JobTemplateDownloadStatus.Downloaded,
             };
             row.JobTemplateDownloadStatuses.Add(new JobTemplateDownloadStatus
             {
                 InsertedByDate = now,
                 InsertedById = requestModel.UserId,
-                StatusId = (int)EasyLink.Enum.JobTemplateDownloadStatus.已导出,
+                StatusId = (int)EasyLink.Enum.JobTemplateDownloadStatus.Downloaded,
             });
             return row;
         }
         /// <summary>
-        /// Same batching rule as GetUploadsToValidate, but for rows in the 数据已保存 status.
+        /// Same batching rule as GetUploadsToValidate, but for rows in the Validated status.
         /// </summary>
         public IList<JobTemplateDownload> GetUploadsToProcess(int batchSize)
         {
-            return _repo.Query().Where(x => x.StatusId == (int)EasyLink.Enum.JobTemplateDownloadStatus.数据已保存).OrderBy(x => x.ID).Take(batchSize).ToList();
+            return _repo.Query().Where(x => x.StatusId == (int)EasyLink.Enum.JobTemplateDownloadStatus.Validated).OrderBy(x => x.ID).Take(batchSize).ToList();
         }
     }
 }

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using System.Data.Entity;
+using Microsoft.EntityFrameworkCore;
 using System.Linq;
 using EasyLink.Core.CQRS;
 using EasyLink.Core.DomainModel;

@@ -2,7 +2,7 @@ namespace EasyLink.Core.ServiceLayer.Entities
 {
     using EasyLink.Core.DomainModel;
     using EasyLink.Core.Repository;
-    using System.Data.Entity;
+    using Microsoft.EntityFrameworkCore;
     using System.Linq;
 
     public class TokenES : BaseES<UserToken>, ITokenES

@@ -3,7 +3,7 @@ namespace EasyLink.Core.ServiceLayer.Entities
     using EasyLink.Core.DomainModel;
     using EasyLink.Core.Repository;
     using System.Linq;
-    using System.Data.Entity;
+    using Microsoft.EntityFrameworkCore;
 
     public class UserES : BaseES<User>, IUserES
     {

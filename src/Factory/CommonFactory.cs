@@ -3,7 +3,7 @@ using System;
 
 namespace EasyLink.Core.ServiceLayer.Factory
 {
-    public class CommonFactory : Interfaces.ICommonFactory
+    public class CommonFactory : ICommonFactory
     {
         private string _connectionString;
         public CommonFactory(string connectionString = null)

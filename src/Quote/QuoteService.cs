@@ -5,7 +5,6 @@ using EasyLink.Core.Repositories;
 using EasyLink.Core.Repositories.CQRS;
 using EasyLink.Core.ServiceLayer.Helpers;
 using LANTEVIA.Libraries.Results;
-using LANTEVIA.Libraries.Types;
 using System;
 using System.Linq;
 

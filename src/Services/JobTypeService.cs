@@ -1,7 +1,6 @@
 using EasyLink.Core.CQRS;
 using EasyLink.Core.DomainModel;
 using EasyLink.Core.DTO;
-using EasyLink.Core.Metadata;
 using EasyLink.Core.Repositories;
 using EasyLink.Core.Repositories.CQRS;
 using EasyLink.Core.Repository;

@@ -1,7 +1,6 @@
 using EasyLink.Core.CQRS;
 using EasyLink.Core.DomainModel;
 using EasyLink.Core.DTO;
-using EasyLink.Core.Metadata;
 using EasyLink.Core.Repositories;
 using EasyLink.Core.Repositories.CQRS;
 using EasyLink.Core.ServiceLayer.Interfaces;
@@ -15,7 +14,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using LANTEVIA.Libraries.Results.Enums;
 
 namespace EasyLink.Core.ServiceLayer.Services
 {

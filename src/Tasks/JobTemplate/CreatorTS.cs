@@ -10,27 +10,22 @@ using EasyLink.Core.DTO.JobTemplate;
 using EasyLink.Core.CQRS;
 using EasyLink.Doc.DomainModel;
 using EasyLink.Core.Contracts.Request;
-using EasyLink.Core.Contracts.Response;
-using EasyLink.Core.DTO.MenuDALDEFEN;
 using EasyLink.Clients.InternalServices;
 using EasyLink.Helpers.Client;
 using EasyLink.Enum;
 using Newtonsoft.Json;
 using EasyLink.Mappers;
 using EasyLink.Core.DTO;
-using EasyLink.Core.Contracts.Response.MenuDALDEFENTempRow;
-using EasyLink.Core.ServiceLayer.UtilityServices.MenuDALDEFENTemp;
 using EasyLink.Core.Repositories;
 using EasyLink.Core.Repositories.CQRS;
 using EasyLink.Core.Repository;
 using EasyLink.Doc.Repositories.CQRS;
-using EasyLink.Doc.Repository;
 using EasyLink.Client.Repositories.CQRS;
-using EasyLink.Client.Repository;
 using EasyLink.Doc.Repositories;
 using EasyLink.Client.Repositories;
 using EasyLink.Client.DomainModel;
 using LANTEVIA.Libraries.Results;
+using JobTemplateDownload = EasyLink.Core.DomainModel.JobTemplateDownload;
 
 
 
@@ -53,7 +48,7 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
         private IRepository<JobTemplateDownload> _jtdRepo;
         private IRepository<EasyLink.Core.DomainModel.JobTemplate> _jtRepo;
         private IRepository<JobTemplatePeriod> _jtpRepo;
-        private IRepository<Client.DomainModel.ContractorClientMapping> _ccmRepo;
+        private IRepository<EasyLink.Client.DomainModel.ContractorClientMapping> _ccmRepo;
         private IReader<ReportFile> _reportReader;
         private IReader<MenuDALDEFENJobType> _jobTypeReader;
         private IReader<EasyLink.Client.DomainModel.ClientCompanyLocation> _ccLocationReader;
@@ -180,7 +175,7 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
             _jtdRepo = new EasyLink.Core.Repositories.Repository<JobTemplateDownload>(_core_UnitOfWork);
             _jtRepo = new EasyLink.Core.Repositories.Repository<EasyLink.Core.DomainModel.JobTemplate>(_core_UnitOfWork);
             _jtpRepo = new EasyLink.Core.Repositories.Repository<JobTemplatePeriod>(_core_UnitOfWork);
-            _ccmRepo = new EasyLink.Client.Repositories.Repository<Client.DomainModel.ContractorClientMapping>(_client_UnitOfWork);
+            _ccmRepo = new EasyLink.Client.Repositories.Repository<EasyLink.Client.DomainModel.ContractorClientMapping>(_client_UnitOfWork);
             _jtdES = new JobTemplateDownloadES(_jtdRepo);
             _jtES = new JobTemplateES(_jtRepo);
             _jtpES = new JobTemplatePeriodES(_jtpRepo);

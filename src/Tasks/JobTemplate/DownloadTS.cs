@@ -1,19 +1,17 @@
 using EasyLink.Client.DomainModel;
-using EasyLink.Commons;
 using EasyLink.Core.Contracts.Request;
 using EasyLink.Core.CQRS;
 using EasyLink.Core.DomainModel;
 using EasyLink.Core.DTO;
 using EasyLink.Core.DTO.JobTemplate;
 using EasyLink.Core.Excel.Providers;
-using EasyLink.Core.Excel.Providers.JobTemplate;
 using EasyLink.Core.Repositories;
 using EasyLink.Core.Repositories.CQRS;
 using EasyLink.Core.ServiceLayer.Entities;
 using EasyLink.Core.ServiceLayer.UtilityServices;
 using EasyLink.Doc.DomainModel;
 using EasyLink.Meta.CodeDebt;
-using JLG.Libraries.Results;
+using LANTEVIA.Libraries.Results;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -153,7 +151,7 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
                 jtd.ErrorMessages.Add("Download Error", "Nothing was generated");
             }
 
-            return new JLG.Libraries.Results.Result<JobTemplateDownload>().SetReturnValue(jtd);
+            return new LANTEVIA.Libraries.Results.Result<JobTemplateDownload>().SetReturnValue(jtd);
         }
 
         public IListResult<DownloadDTO> GetDownloads(TemplateListModel requestModel)
@@ -268,7 +266,7 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
                 jtd.ErrorMessages.Add("Download Error", "Download Not Found");
             }
 
-            return new JLG.Libraries.Results.Result<JobTemplateDownload>().SetReturnValue(jtd);
+            return new LANTEVIA.Libraries.Results.Result<JobTemplateDownload>().SetReturnValue(jtd);
         }
     }
 }

@@ -3,32 +3,27 @@ using EasyLink.Core.DomainModel;
 using EasyLink.Mappers;
 using EasyLink.Core.DTO;
 using EasyLink.Core.DTO.JobTemplate;
-using EasyLink.Core.DTO.Login;
 using EasyLink.Core.Excel;
 using EasyLink.Core.Excel.Processors;
 using EasyLink.Core.ServiceLayer.Entities;
 using EasyLink.Core.ServiceLayer.UtilityServices;
-using EasyLink.Core.Interfaces;
 using EasyLink.Core.Repositories;
 using EasyLink.Core.Repository;
 using EasyLink.Enum;
-using EasyLink.Enum.ErrorCodes;
 using EasyLink.Meta.CodeDebt;
 
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
-using e = EasyLink.Enum.ErrorCodes;
 using EasyLink.Doc.DomainModel;
 using EasyLink.Client.Repositories;
 using EasyLink.Doc.Repositories;
 using EasyLink.Client.DomainModel;
 using LANTEVIA.Libraries.Results;
+using JobTemplateDownload = EasyLink.Core.DomainModel.JobTemplateDownload;
 using EasyLink.Core.Contracts.Request;
 using System;
-using EasyLink.Core.ReadOnlyModel;
-using EasyLink.Core.DTO.Report;
 
 namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
 {

@@ -5,17 +5,13 @@ using DomainModel = EasyLink.Core.DomainModel;
 using EasyLink.Core.DomainModel;
 using EasyLink.Core.DTO;
 using EasyLink.Core.DTO.JobTemplate;
-using EasyLink.Core.DTO.Login;
 using EasyLink.Core.Contracts.Request;
 using EasyLink.Core.Excel;
 using EasyLink.Core.Excel.Validators;
-using EasyLink.Core.Interfaces;
-using EasyLink.Core.ReadOnlyModel;
 using EasyLink.Core.ServiceLayer.UtilityServices;
 using EasyLink.Core.ServiceLayer;
 using EasyLink.Core.ServiceLayer.Services;
 using EasyLink.Enum;
-using EasyLink.Enum.ErrorCodes;
 using EasyLink.Mappers;
 
 using EasyLink.Meta.CodeDebt;
@@ -24,7 +20,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-using e = EasyLink.Enum.ErrorCodes;
 using EasyLink.Doc.Repositories;
 using EasyLink.Client.Repositories;
 using EasyLink.Core.Repository;
@@ -32,6 +27,7 @@ using EasyLink.Doc.DomainModel;
 using EasyLink.Core.ServiceLayer.Interfaces;
 using Newtonsoft.Json;
 using LANTEVIA.Libraries.Results;
+using JobTemplateDownload = EasyLink.Core.DomainModel.JobTemplateDownload;
 
 namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
 {

@@ -1,25 +1,25 @@
-using ZenreRo.Core.CQRS;
-using ZenreRo.Core.DomainModel;
-using ZenreRo.Core.DTO;
-using ZenreRo.Core.Repositories;
-using ZenreRo.Core.Repository;
-using ZenreRo.Core.ServiceLayer.Entities;
-using ZenreRo.Core.ServiceLayer.UtilityServices;
-using ZenreRo.Core.Repositories.CQRS;
+using EasyLink.Core.CQRS;
+using EasyLink.Core.DomainModel;
+using EasyLink.Core.DTO;
+using EasyLink.Core.Repositories;
+using EasyLink.Core.Repository;
+using EasyLink.Core.ServiceLayer.Entities;
+using EasyLink.Core.ServiceLayer.UtilityServices;
+using EasyLink.Core.Repositories.CQRS;
 using LANTEVIA.Libraries.DomainDriven.CQRS;
 using LANTEVIA.Libraries.Results;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZenreRo.Core.Contracts.Request;
+using EasyLink.Core.Contracts.Request;
 
-namespace ZenreRo.Core.ServiceLayer.Services
+namespace EasyLink.Core.ServiceLayer.Services
 {
     /// <summary>
     /// Lists the active contractors (vendors) linked to a client company, either as select items or
     /// as ID and name tuples.
     /// </summary>
-    public class ContractorService : ZenreRo.Core.ServiceLayer.Interfaces.IContractorService
+    public class ContractorService : EasyLink.Core.ServiceLayer.Services.IContractorService
     {
         protected IRepository<Vendor> _vendorRepo;
         IVendorListUS _vendorListUS;

@@ -1,17 +1,17 @@
-using ZenreRo.Enum;
+using EasyLink.Enum;
 using System;
 using System.Linq;
 using LANTEVIA.Libraries.DomainDriven;
 using LANTEVIA.Libraries.Helpers;
 using LANTEVIA.Libraries.Results;
-using ZenreRo.Core.CQRS;
-using ZenreRo.Core.DomainModel;
-using ZenreRo.Core.DTO;
-using ZenreRo.Core.Repositories;
+using EasyLink.Core.CQRS;
+using EasyLink.Core.DomainModel;
+using EasyLink.Core.DTO;
+using EasyLink.Core.Repositories;
 using LANTEVIA.Libraries.DomainDriven.CQRS;
-using ZenreRo.Core.Repositories.CQRS;
+using EasyLink.Core.Repositories.CQRS;
 
-namespace ZenreRo.Core.ServiceLayer.Services
+namespace EasyLink.Core.ServiceLayer.Services
 {
     /// <summary>
     /// Decides whether an "on the way" text may be sent: job rules first, then the worker's last

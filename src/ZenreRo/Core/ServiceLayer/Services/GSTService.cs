@@ -1,9 +1,9 @@
-using ZenreRo.Core.CQRS;
-using ZenreRo.Core.DomainModel;
-using ZenreRo.Core.DTO;
-using ZenreRo.Core.Repositories;
-using ZenreRo.Core.ServiceLayer.Interfaces;
-using ZenreRo.Core.Repositories.CQRS;
+using EasyLink.Core.CQRS;
+using EasyLink.Core.DomainModel;
+using EasyLink.Core.DTO;
+using EasyLink.Core.Repositories;
+using EasyLink.Core.ServiceLayer.Interfaces;
+using EasyLink.Core.Repositories.CQRS;
 using LANTEVIA.Libraries.Results;
 using System;
 using System.Collections.Generic;
@@ -11,7 +11,7 @@ using System.Collections.ObjectModel;
 using System.Configuration;
 using System.Linq;
 
-namespace ZenreRo.Core.ServiceLayer.Services
+namespace EasyLink.Core.ServiceLayer.Services
 {
     /// <summary>
     /// Supplies GST rates per country and per state; a state takes its country's rate.

@@ -1,9 +1,9 @@
-namespace ZenreRo.Core.ServiceLayer.Services
+namespace EasyLink.Core.ServiceLayer.Services
 {
     /// <summary>
     /// Has no members beyond an empty constructor.
     /// </summary>
-    public class JobTemplateDownloadService : ZenreRo.Core.ServiceLayer.Interfaces.IJobTemplateDownloadService
+    public class JobTemplateDownloadService : EasyLink.Core.ServiceLayer.Interfaces.IJobTemplateDownloadService
     {
         public JobTemplateDownloadService()
         {

@@ -1,27 +1,27 @@
-using ZenreRo;
-using ZenreRo.Client.Repositories;
-using ZenreRo.Core.Contracts.JobTemplate;
-using ZenreRo.Core.Contracts.Request;
-using ZenreRo.Core.CQRS;
-using ZenreRo.Core.DomainModel;
-using ZenreRo.Core.DTO.JobTemplate;
-using ZenreRo.Core.Excel.Validators;
-using ZenreRo.Core.Repositories;
-using ZenreRo.Core.ServiceLayer;
-using ZenreRo.Core.ServiceLayer.Entities;
-using ZenreRo.Core.ServiceLayer.UtilityServices;
-using ZenreRo.Doc.DomainModel;
-using ZenreRo.Doc.Repositories;
-using ZenreRo.Doc.Repositories.CQRS;
-using ZenreRo.Enum;
-using ZenreRo.Mappers;
+using EasyLink;
+using EasyLink.Client.Repositories;
+using EasyLink.Core.Contracts.Request;
+using EasyLink.Core.CQRS;
+using EasyLink.Core.DomainModel;
+using EasyLink.Core.DTO.JobTemplate;
+using EasyLink.Core.Excel.Validators;
+using EasyLink.Core.Repositories;
+using EasyLink.Core.ServiceLayer;
+using EasyLink.Core.ServiceLayer.Entities;
+using EasyLink.Core.ServiceLayer.UtilityServices;
+using EasyLink.Doc.DomainModel;
+using EasyLink.Doc.Repositories;
+using EasyLink.Doc.Repositories.CQRS;
+using EasyLink.Enum;
+using EasyLink.Mappers;
 using LANTEVIA.Libraries.DomainDriven.CQRS;
 using LANTEVIA.Libraries.Results;
-using LANTEVIA.Libraries.Types;
+using JobTemplateDownloadStatus = EasyLink.Enum.JobTemplateDownloadStatus;
+using JobTemplateDownload = EasyLink.Core.DomainModel.JobTemplateDownload;
 using System;
 using System.Collections.Generic;
 
-namespace ZenreRo.Core.ServiceLayer.Tasks.JobTemplate
+namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
 {
     /// <summary>
     /// Stores an uploaded job template spreadsheet once the whole workbook passes validation, and
@@ -34,7 +34,7 @@ namespace ZenreRo.Core.ServiceLayer.Tasks.JobTemplate
         private string _ZenreRoDocConnectionString;
         private IWorkBookValidator _jtValidator;
         private IJobTemplateDownloadES _jtdES;
-        private ZenreRo.Core.Repository.IRepository<JobTemplateDownload> _jtdRepo;
+        private EasyLink.Core.Repository.IRepository<JobTemplateDownload> _jtdRepo;
         private IWriter<ReportFile> _rfWriter;
         private ICoreUnitOfWork _core_UnitOfWork;
         private IClientUnitOfWork _client_UnitOfWork;
@@ -79,10 +79,10 @@ namespace ZenreRo.Core.ServiceLayer.Tasks.JobTemplate
             _client_UnitOfWork = new ClientUnitOfWork(_ZenreRoClientConnectionString);
             _doc_UnitOfWork = new DocUnitOfWork(_ZenreRoDocConnectionString);
 
-            _jtdRepo = new ZenreRo.Core.Repositories.Repository<JobTemplateDownload>(_core_UnitOfWork);
-            _jtdES = new ZenreRo.Core.ServiceLayer.Entities.JobTemplateDownloadES(_jtdRepo);
+            _jtdRepo = new EasyLink.Core.Repositories.Repository<JobTemplateDownload>(_core_UnitOfWork);
+            _jtdES = new EasyLink.Core.ServiceLayer.Entities.JobTemplateDownloadES(_jtdRepo);
             _dtoMapper = new dtoMapper();
-            _rfWriter = new ZenreRo.Doc.Repositories.CQRS.Writer<ZenreRo.Doc.DomainModel.ReportFile>(new ZenreRo.Doc.Repositories.Repository<ZenreRo.Doc.DomainModel.ReportFile>(_doc_UnitOfWork));
+            _rfWriter = new EasyLink.Doc.Repositories.CQRS.Writer<EasyLink.Doc.DomainModel.ReportFile>(new EasyLink.Doc.Repositories.Repository<EasyLink.Doc.DomainModel.ReportFile>(_doc_UnitOfWork));
         }
 
         public IResult<JobTemplateUploadResult> Upload(SingleFile requestModel)
@@ -96,10 +96,10 @@ namespace ZenreRo.Core.ServiceLayer.Tasks.JobTemplate
             if (this.authorize(new List<int>(), requestModel))
             {
                 //Apply Validator
-                var settings = new ZenreRo.Core.Excel.Validators.JobTemplate.settings() { bytes = requestModel.bytes, fileName = requestModel.fileName, checkFileName = true };
+                var settings = new EasyLink.Core.Excel.Validators.JobTemplate.settings() { bytes = requestModel.bytes, fileName = requestModel.fileName, checkFileName = true };
                 // The validator is built per call because its settings carry this request's bytes
                 // and file name.
-                _jtValidator = new ZenreRo.Core.Excel.Validators.JobTemplate(settings);
+                _jtValidator = new EasyLink.Core.Excel.Validators.JobTemplate(settings);
                 validationResult = _jtValidator.Validate();
 
                 if (validationResult.Status) //whole file validaton passed
@@ -110,14 +110,14 @@ namespace ZenreRo.Core.ServiceLayer.Tasks.JobTemplate
 
                     // The template download is found by the guid the validator read out of the
                     // workbook, not by anything in the request.
-                    ZenreRo.Core.DomainModel.JobTemplateDownload thisJobTemplateDownload = this._jtdES.GetByGuid(validationResult.guid);
+                    EasyLink.Core.DomainModel.JobTemplateDownload thisJobTemplateDownload = this._jtdES.GetByGuid(validationResult.guid);
                     if (thisJobTemplateDownload != null)
                     {
                         // This status change is only tracked in the core unit of work; it reaches
                         // the database only if the core commit below runs.
                         _jtdES.updateStatus(thisJobTemplateDownload, JobTemplateDownloadStatus.Complete, sd, requestModel.UserId);
 
-                        ZenreRo.Doc.DomainModel.ReportFile thisReportFile = new ZenreRo.Doc.DomainModel.ReportFile()
+                        EasyLink.Doc.DomainModel.ReportFile thisReportFile = new EasyLink.Doc.DomainModel.ReportFile()
                         {
                             InsertedDate = sd,
                             InsertedBy = requestModel.UserId,

@@ -1,0 +1,19 @@
+namespace LANTEVIA.Libraries.DomainDriven
+{
+    /// <summary>
+    /// An entity with a key named ID.
+    /// </summary>
+    public interface IEntity<TKey>
+    {
+        TKey ID { get; set; }
+    }
+}
+
+namespace LANTEVIA.Libraries.DomainDriven.CQRS
+{
+    public enum OrderByDirection
+    {
+        Ascending,
+        Descending
+    }
+}

@@ -1,0 +1,19 @@
+using LANTEVIA.Libraries.Results;
+
+namespace LANTEVIA.Libraries.Helpers
+{
+    public interface IGeocodeHelper
+    {
+        IResult<GeoLocationDto> GetLocation(string address);
+        /// <summary>
+        /// Travel time in whole minutes from the first point to the second.
+        /// </summary>
+        IResult<int> GetETA(double fromLatitude, double fromLongitude, double toLatitude, double toLongitude);
+    }
+
+    public class GeoLocationDto
+    {
+        public double Latitude { get; set; }
+        public double Longitude { get; set; }
+    }
+}
