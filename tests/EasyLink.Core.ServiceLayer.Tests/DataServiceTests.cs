@@ -213,5 +213,25 @@ namespace EasyLink.Core.ServiceLayer.Tests
             Assert.Equal(3, ((CoreUnitOfWork)stored).Set<EasyLink.Core.DomainModel.JobTemplateDownloadStatus>().Count());
             Assert.Equal("Ann", es.GetListAsNoTracking(20).Single().User.FirstName);
         }
+
+        [Fact]
+        public void Entity_services_find_tokens_vendors_and_rows_by_key()
+        {
+            using var db = new Databases();
+            var single = Guid.NewGuid();
+            db.AddCore(new SingleUseToken { ID = single }, new UserToken { UserId = 4, Token = "abc" }, new Vendor { ID = 1, Name = "A" }, new Vendor { ID = 2, Name = "B" });
+            using var uow = new CoreUnitOfWork(db.Core);
+
+            var sul = new SULTokenES(new SingleUseTokensRepository(uow));
+            Assert.Equal(single, sul.getToken(single).ID);
+            Assert.Null(sul.getToken(Guid.NewGuid()));
+            var tokens = new TokenES(new Repository<UserToken>(uow));
+            Assert.Equal(4, tokens.getToken("abc").UserId);
+            Assert.Null(tokens.getToken("ab"));
+            var vendors = new VendorES(new Repository<Vendor>(uow));
+            Assert.Equal(new[] { "B", "A" }, vendors.GetList().Select(x => x.Name));
+            Assert.Equal("A", vendors.GetByID(1).Name);
+            Assert.Null(vendors.GetByID(3));
+        }
     }
 }

@@ -1,3 +1,4 @@
+// Part of the stand-in for the company's shared LANTEVIA.Libraries, written from what the service layer calls.
 namespace LANTEVIA.Libraries.DomainDriven
 {
     /// <summary>
