@@ -50,6 +50,7 @@ namespace EasyLink.Core.Excel.Validators
             {
                 using (var workbook = open())
                 {
+                    // Worksheet throws when a sheet of the layout is missing.
                     var sheet = workbook.Worksheet(JobTemplateSheet.TemplateSheet);
                     workbook.Worksheet(JobTemplateSheet.ListSheet);
                     if (!Guid.TryParse(sheet.Cell(JobTemplateSheet.GuidRow, 2).GetString(), out Guid guid))
