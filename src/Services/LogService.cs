@@ -19,7 +19,6 @@ namespace EasyLink.Core.ServiceLayer.Services
     public class LogService : ILogService
     {
         private string _EasyLinkConnectionString;
-        private IWriter<DALDEFENErrorLog> _errorWriter;
 
         #region variables
         const int _easyLinkCoreLogger = 8;
@@ -174,18 +173,18 @@ namespace EasyLink.Core.ServiceLayer.Services
         }
 
         /// <summary>
-        /// Each save opens and commits its own unit of work, so background log tasks running at
-        /// once share no context. The _errorWriter field is overwritten on every call.
+        /// Each save opens and commits its own unit of work and writer, so background log tasks
+        /// running at once share no context.
         /// </summary>
         private IResult<int> _save(DALDEFENErrorLog e)
         {
             IResult<int> result;
             using (var uow = new CoreUnitOfWork(_EasyLinkConnectionString))
             {
-                using (_errorWriter = new Writer<DALDEFENErrorLog>(new Repository<DALDEFENErrorLog>(uow)))
+                using (var errorWriter = new Writer<DALDEFENErrorLog>(new Repository<DALDEFENErrorLog>(uow)))
                 {
-                    _errorWriter.Add(e);
-                    result = _errorWriter.UnitOfWork.Commit();
+                    errorWriter.Add(e);
+                    result = errorWriter.UnitOfWork.Commit();
                 }
             }
             return result;
