@@ -57,7 +57,6 @@ namespace EasyLink.Core.Excel
         public class Row
         {
             public IXLRow Cells;
-            public int LocationId => Cells.Cell(1).TryGetValue(out int id) ? id : 0;
             public string CentreCode => Cells.Cell(2).GetString().Trim();
             public string JobType => Cells.Cell(3).GetString().Trim();
             public string Season => Cells.Cell(4).GetString().Trim();
