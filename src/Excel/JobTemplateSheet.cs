@@ -40,6 +40,14 @@ namespace EasyLink.Core.Excel
         }
 
         /// <summary>
+        /// WinterAndSummer templates have two visits, the others one.
+        /// </summary>
+        public static int Visits(EasyLink.Enum.Season season)
+        {
+            return season == EasyLink.Enum.Season.WinterAndSummer ? 2 : 1;
+        }
+
+        /// <summary>
         /// The filled-in rows: those that name a job type.
         /// </summary>
         public static IEnumerable<Row> Rows(IXLWorksheet sheet)

@@ -50,13 +50,14 @@ namespace EasyLink.Core.Excel.Processors
         {
             var result = new JobTemplateProcessResult();
             var request = JsonConvert.DeserializeObject<TemplateModel>(_settings.JobTemplateDownload.settings);
+            var jobTypes = _settings.jobTypeReader.Query().List();
             using (var workbook = new XLWorkbook(new MemoryStream(_settings.bytes)))
             {
                 foreach (var row in JobTemplateSheet.Rows(workbook.Worksheet(JobTemplateSheet.TemplateSheet)))
                 {
                     string rowKey = "Row " + row.Cells.RowNumber();
                     var centre = _settings.centres.FirstOrDefault(x => x.Item2 == row.CentreCode);
-                    var jobType = _settings.jobTypeReader.Query().Filter(x => x.Description == row.JobType).Single();
+                    var jobType = jobTypes.FirstOrDefault(x => x.Description == row.JobType);
                     if (centre == null || jobType == null || !System.Enum.TryParse(row.Season, out Season season))
                     {
                         result.ErrorMessages.Add(rowKey, "unknown centre, job type or season");
@@ -70,7 +71,7 @@ namespace EasyLink.Core.Excel.Processors
                         JobTypeId = jobType.ID,
                         SeasonId = (int)season
                     };
-                    for (int visit = 1; visit <= (season == Season.WinterAndSummer ? 2 : 1); visit++)
+                    for (int visit = 1; visit <= JobTemplateSheet.Visits(season); visit++)
                     {
                         var vendor = _settings.vendors.FirstOrDefault(x => x.Item2 == row.Contractor(visit));
                         if (vendor == null || !JobTemplateSheet.TryGetDate(row.Date(visit), out DateTime date))

@@ -94,7 +94,7 @@ namespace EasyLink.Core.Excel.Validators
                     {
                         errors.Add("unknown season " + row.Season);
                     }
-                    for (int visit = 1; visit <= (season == Season.WinterAndSummer ? 2 : 1); visit++)
+                    for (int visit = 1; visit <= JobTemplateSheet.Visits(season); visit++)
                     {
                         if (!JobTemplateSheet.TryGetDate(row.Date(visit), out DateTime date) || date < start || date > end)
                         {
