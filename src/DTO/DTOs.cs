@@ -36,7 +36,7 @@ namespace EasyLink.Core.DTO
     public class SWMSPayload
     {
         public SWMSHeader header { get; set; }
-        public List<SWMSTemplate> templates { get; set; }
+        public List<SWMSTemplate> templates { get; set; } = new List<SWMSTemplate>();
     }
 
     public class SWMSHeader

@@ -167,7 +167,6 @@ namespace EasyLink.Core.ServiceLayer.Services
             haz.HazardId = payload.header.HazardId;
             haz.HazardName = payload.header.HazardName;
 
-            // Throws if payload.templates is null, and Add then fails.
             foreach (var template in payload.templates)
             {
                 EHASWMSTemplateCache tc = new EHASWMSTemplateCache()

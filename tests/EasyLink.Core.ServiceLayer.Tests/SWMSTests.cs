@@ -51,6 +51,20 @@ namespace EasyLink.Core.ServiceLayer.Tests
         }
 
         [Fact]
+        public async Task A_hazard_with_no_templates_is_cached_with_an_empty_list()
+        {
+            await using var standIn = await StandIn.Start();
+            var fetched = await service(standIn.Url).GetByJobType(9005, 44);
+            Assert.True(fetched.Succeed);
+            Assert.Equal(("Hot works", 504, 704), (fetched.Return.header.HazardName, fetched.Return.header.HazardId, fetched.Return.header.TemplateHeaderId));
+            Assert.Empty(fetched.Return.templates);
+            Assert.Empty(cache().Single(x => x.JobTypeId == 44).Templates);
+
+            var cached = await service(standIn.Url).GetByJobType(9005, 44);
+            Assert.Equal("No Header Templates for Hazard:Hot works", cached.ErrorMessages.Single().Message);
+        }
+
+        [Fact]
         public async Task The_cache_is_skipped_when_off_or_expired()
         {
             await using var standIn = await StandIn.Start();
