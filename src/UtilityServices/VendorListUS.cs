@@ -9,12 +9,10 @@ namespace EasyLink.Core.ServiceLayer.UtilityServices
     public class VendorListUS : IVendorListUS
     {
         private string _EasyLinkClientConnectionString;
-        private string _EasyLinkCoreConnectionString;
 
         public VendorListUS(string EasyLinkClientConnectionString, string EasyLinkCoreConnectionString)
         {
             _EasyLinkClientConnectionString = EasyLinkClientConnectionString;
-            _EasyLinkCoreConnectionString = EasyLinkCoreConnectionString;
         }
 
         /// <summary>
