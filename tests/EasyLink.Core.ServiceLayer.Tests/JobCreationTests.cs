@@ -6,6 +6,7 @@ using EasyLink.Core.ServiceLayer.Entities;
 using EasyLink.Core.ServiceLayer.Tasks.JobTemplate;
 using EasyLink.Core.ServiceLayer.UtilityServices;
 using EasyLink.Enum;
+using Microsoft.EntityFrameworkCore;
 using Xunit;
 using JobTemplate = EasyLink.Core.DomainModel.JobTemplate;
 
@@ -34,12 +35,23 @@ namespace EasyLink.Core.ServiceLayer.Tests
 
         List<JobTemplate> templates() => db.InCore(x => x.Set<JobTemplate>().Where(t => t.ClientCompanyId == 2721).OrderBy(t => t.ID).ToList());
 
+        CreatorTS injectedCreator(string url, CoreUnitOfWork core)
+        {
+            var client = new EasyLink.Client.Repositories.ClientUnitOfWork(db.Client);
+            var jtES = new JobTemplateES(new Repository<JobTemplate>(core));
+            return new CreatorTS(null, null, null, null,
+                new EasyLink.Client.Repositories.CQRS.Reader<ClientCompanyLocation>(new EasyLink.Client.Repositories.Repository<ClientCompanyLocation>(client)),
+                jtES, new JobTemplateBatcherUS(jtES), new JobTemplatePeriodUS(new JobTemplatePeriodES(new Repository<JobTemplatePeriod>(core)), "2027-04-01"),
+                new AuthorizationUS(db.Core), null, new JobTemplateUS(jtES), url, 50, core);
+        }
+
         [Fact]
         public async Task CreateBatch_creates_a_job_per_visit_and_writes_the_ids_back()
         {
             await using var standIn = await StandIn.Start();
+            using var core = new CoreUnitOfWork(db.Core);
 
-            var result = (await creator(standIn.Url).CreateBatch(request)).Return;
+            var result = (await injectedCreator(standIn.Url, core).CreateBatch(request)).Return;
             Assert.True(result.Status);
             Assert.Equal(new[] { "G8C1000000501", "G8C1010000501", "G8C1010000502" }, standIn.Server.Jobs.Values.Select(x => (string)x["Job_No"]).OrderBy(x => x));
             var written = templates();
@@ -53,7 +65,7 @@ namespace EasyLink.Core.ServiceLayer.Tests
         }
 
         [Fact]
-        public async Task CreateBatch_stops_on_a_missing_location_and_reports_a_refused_batch()
+        public async Task CreateBatch_reports_a_refused_batch_a_missing_location_and_unsaved_job_ids()
         {
             await using var standIn = await StandIn.Start();
             using (var uow = new CoreUnitOfWork(db.Core + ";Foreign Keys=False"))
@@ -66,9 +78,19 @@ namespace EasyLink.Core.ServiceLayer.Tests
             Assert.Contains("has no vendor", refused.ErrorMessages["AddBatch"]);
             Assert.Empty(standIn.Server.Jobs);
 
+            db.InCore(x => x.Set<JobTemplate>().Where(t => t.ContractorIdVisit1 == 0).ExecuteUpdate(s => s.SetProperty(t => t.ContractorIdVisit1, 1)));
             db.AddCore(new JobTemplate { ClientCompanyId = 2721, PeriodId = 5, LocationId = 999, JobTypeId = 1, SeasonId = 1, ContractorIdVisit1 = 1 });
-            var ex = await Assert.ThrowsAsync<Exception>(() => creator(standIn.Url).CreateBatch(request));
-            Assert.Equal("CreatorTS, getBatchRequestModel, location null", ex.Message);
+            var missing = (await creator(standIn.Url).CreateBatch(request)).Return;
+            Assert.False(missing.Status);
+            Assert.Equal("CreatorTS, getBatchRequestModel, location null", missing.ErrorMessages.Values.Single());
+            Assert.Equal(3, standIn.Server.Jobs.Count);
+            Assert.All(templates().Where(t => t.LocationId != 999), t => Assert.NotNull(t.JobCreatedID1));
+
+            db.AddCore(new JobTemplate { ClientCompanyId = 2721, PeriodId = 5, LocationId = 100, JobTypeId = 1, SeasonId = 1, ContractorIdVisit1 = 1 });
+            db.InCore(x => x.Database.ExecuteSqlRaw("CREATE TRIGGER no_job_ids BEFORE UPDATE ON JobTemplate BEGIN SELECT RAISE(ABORT, 'read only'); END"));
+            var unsaved = (await creator(standIn.Url).CreateBatch(request)).Return;
+            Assert.False(unsaved.Status);
+            Assert.Contains("Job Save Error", unsaved.ErrorMessages.Keys);
         }
 
         [Fact]

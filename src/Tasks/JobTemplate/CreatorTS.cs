@@ -72,9 +72,9 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
         private int _jobBatchSize;
 
         /// <summary>
-        /// This constructor does not set the unit of work or the period service, so
-        /// _core_UnitOfWork and _jtpES stay null. CreateBatch and processJobResults use the unit of
-        /// work, so they need one of the connection-string constructors.
+        /// This constructor does not set the period service, so _jtpES stays null; CreateBatch
+        /// reads periods through jtpUS. The core unit of work is the one that jtUS writes through,
+        /// so its commit saves the created job IDs.
         /// </summary>
         public CreatorTS(
             IJobTemplateDownloadES jtdES,
@@ -89,9 +89,11 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
             IContractorClientMappingES ccmES,
             IJobTemplateUS jtUS,
             string internalServicesURL,
-            int jobBatchSize) :
+            int jobBatchSize,
+            ICoreUnitOfWork coreUnitOfWork) :
             base(authUS)
         {
+            _core_UnitOfWork = coreUnitOfWork;
             _reportReader = reportReader;
             _jtdES = jtdES;
             _rfWriter = rfWriter;
@@ -290,9 +292,7 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
 
             }
 
-            // Status reflects only the error messages collected. Failed commits in
-            // processJobResults set a false status on the per-period result, but that result's
-            // errors are all that get merged here.
+            // Status reflects the error messages collected, failed commits of job IDs included.
             dto.Status = dto.ErrorMessages.Count == 0;
             return new LANTEVIA.Libraries.Results.Result<DTO.Base>().SetReturnValue(dto);
         }
@@ -302,7 +302,7 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
             DTO.Base dto = new DTO.Base();
 
             //---Create job request model --------------------
-            ScheduledJobBatchModel jobBatchRequestModel = getBatchRequestModel(jobTemplatesToProcess, clientId, periodId);
+            ScheduledJobBatchModel jobBatchRequestModel = getBatchRequestModel(jobTemplatesToProcess, clientId, periodId, dto);
             //---Create job request model --------------------
 
             if (jobBatchRequestModel.jobs.Count > 0)
@@ -323,9 +323,10 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
                     // line throws.
                     dtoRes = JsonConvert.DeserializeObject<JobTemplateCreateResult>
                              ( dtoSJ.ReturnObjects.FirstOrDefault().Value.ToString() );
-                    // The result only says whether every commit succeeded. No error message is
-                    // added, so a failed commit does not show up in the errors the caller merges.
+                    // A failed commit adds an error, so it shows up in the errors the caller merges.
                     dto.Status = processJobResults(dtoRes);
+                    if (!dto.Status)
+                        dto.ErrorMessages["Job Save Error"] = "The created job IDs could not be saved for period " + periodId;
                 }
                 else
                 {
@@ -341,7 +342,7 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
             return dto;
         }
 
-        private ScheduledJobBatchModel getBatchRequestModel(List<EasyLink.Core.DomainModel.JobTemplate> templates, int clientId, int periodId)
+        private ScheduledJobBatchModel getBatchRequestModel(List<EasyLink.Core.DomainModel.JobTemplate> templates, int clientId, int periodId, DTO.Base dto)
         {
 
             ScheduledJobBatchModel scheduledJobBatchModel = new ScheduledJobBatchModel();
@@ -427,10 +428,9 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
                 }
                 else
                 {
-                    // A template whose LocationId matches no location aborts the whole batch
-                    // before anything is posted, so one bad template stops every template queued
-                    // with it.
-                    throw new Exception("CreatorTS, getBatchRequestModel, location null");
+                    // A template whose LocationId matches no location is left out of the batch
+                    // and reported, so it does not stop the templates queued with it.
+                    dto.ErrorMessages["Location Error " + jt.ID] = "CreatorTS, getBatchRequestModel, location null";
                 }
 
             }
