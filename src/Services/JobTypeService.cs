@@ -13,8 +13,8 @@ using System.Linq;
 namespace EasyLink.Core.ServiceLayer.Services
 {
     /// <summary>
-    /// Lists job types for a client. Only the connection-string constructor sets what GetByClient
-    /// needs; the other two constructors leave the connection string null.
+    /// Lists job types for a client, through the injected repository or reader, or else through a
+    /// unit of work of the connection string.
     /// </summary>
     public class JobTypeService : IJobTypeService
     {
@@ -27,6 +27,7 @@ namespace EasyLink.Core.ServiceLayer.Services
         public JobTypeService(IRepository<MenuDALDEFENJobType> jtRepo)
         {
             _jtRepo = jtRepo;
+            _jtReader = new Reader<MenuDALDEFENJobType>(jtRepo);
         }
         /// <summary>
         /// Constructor that uses IReader
@@ -53,11 +54,12 @@ namespace EasyLink.Core.ServiceLayer.Services
             //will not have master data in UATs so just hard code the values
             var tempCos = new string[] { "G8-GM", "G8-R&M" };
 
-            // The reader is rebuilt on each call over a new unit of work, so any reader passed to
-            // the constructor is replaced here.
-            using (CoreUnitOfWork uow = new CoreUnitOfWork(_EasyLinkCoreConnectionString))
+            // With a connection string the reader is rebuilt on each call over a new unit of work;
+            // otherwise the reader set by the constructor is used.
+            using (CoreUnitOfWork uow = _EasyLinkCoreConnectionString != null ? new CoreUnitOfWork(_EasyLinkCoreConnectionString) : null)
             {
-                _jtReader = new Reader<MenuDALDEFENJobType>(new Repository<MenuDALDEFENJobType>(uow));
+                if (uow != null)
+                    _jtReader = new Reader<MenuDALDEFENJobType>(new Repository<MenuDALDEFENJobType>(uow));
                 var q = _jtReader.Query();
 
                 // An empty result still returns a result with an empty, non-null Return list.

@@ -2,6 +2,7 @@ using EasyLink.Client.DomainModel;
 using EasyLink.Core.Contracts.Request;
 using EasyLink.Core.DomainModel;
 using EasyLink.Core.Repositories;
+using EasyLink.Core.Repositories.CQRS;
 using EasyLink.Core.ServiceLayer.Client;
 using EasyLink.Core.ServiceLayer.Contractor;
 using EasyLink.Core.ServiceLayer.Entities;
@@ -10,6 +11,7 @@ using EasyLink.Core.ServiceLayer.Interfaces;
 using EasyLink.Core.ServiceLayer.Job;
 using EasyLink.Core.ServiceLayer.Quote;
 using EasyLink.Core.ServiceLayer.Services;
+using EasyLink.Core.ServiceLayer.UtilityServices;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
 using Status = EasyLink.Enum.JobTemplateDownloadStatus;
@@ -104,6 +106,9 @@ namespace EasyLink.Core.ServiceLayer.Tests
                 new MenuDALDEFENJobType { Code = "G8-R&M", Description = "Repairs" }, new MenuDALDEFENJobType { Code = "OTHER", Description = "Other" });
             var result = new JobTypeService(db.Core).GetByClient(null);
             Assert.Equal(new[] { "General maintenance", "Repairs" }, result.Return.Select(x => x.Description).OrderBy(x => x));
+            using var uow = new CoreUnitOfWork(db.Core);
+            Assert.Equal(2, new JobTypeService(new Repository<MenuDALDEFENJobType>(uow)).GetByClient(null).Return.Count);
+            Assert.Equal(2, new JobTypeService(new Reader<MenuDALDEFENJobType>(new Repository<MenuDALDEFENJobType>(uow))).GetByClient(null).Return.Count);
         }
 
         [Fact]
@@ -166,6 +171,11 @@ namespace EasyLink.Core.ServiceLayer.Tests
             Assert.Equal(Tuple.Create(1, "Active"), service.GetTupleByClient(10).Single());
             Assert.Empty(service.GetByClient(new TemplateModel { ClientCompanyId = 0 }).Return);
             Assert.Empty(service.GetTupleByClient(-1));
+
+            using var uow = new CoreUnitOfWork(db.Core);
+            var injected = new ContractorService(new Repository<Vendor>(uow), new VendorListUS(db.Client, db.Core));
+            Assert.Equal("Active", injected.GetByClient(new TemplateModel { ClientCompanyId = 10 }).Return.Single().Description);
+            Assert.Equal(Tuple.Create(1, "Active"), injected.GetTupleByClient(10).Single());
         }
 
         [Fact]
@@ -184,6 +194,12 @@ namespace EasyLink.Core.ServiceLayer.Tests
             Assert.Equal(new[] { "AU", "NZ" }, new GSTService(db.Core).ListByCountry().Return.Select(x => x.CountryCode));
             var state = new GSTService(db.Core).ListByState().Return.Single();
             Assert.Equal((20, 0.15m), (state.StateID, state.Rate));
+
+            using var uow = new CoreUnitOfWork(db.Core);
+            var injected = new GSTService(new Reader<MenuCountryState>(new Repository<MenuCountryState>(uow)), new Reader<vw_DALDEFENCountry>(new Repository<vw_DALDEFENCountry>(uow)));
+            Assert.Equal(0.15m, injected.GetByCountry(2).Return.Rate);
+            Assert.Equal(new[] { "AU", "NZ" }, injected.ListByCountry().Return.Select(x => x.CountryCode));
+            Assert.Equal(20, injected.ListByState().Return.Single().StateID);
         }
 
         [Fact]

@@ -28,12 +28,14 @@ namespace EasyLink.Core.ServiceLayer.Services
         private string _zenreRoCoreConnectionString;
 
         /// <summary>
-        /// With this constructor _vendorListUS and the connection strings stay null, so the lookup
-        /// methods dereference a null reference.
+        /// With this constructor the connection strings stay null, and the lookup methods read
+        /// vendors through vendorRepo.
         /// </summary>
-        public ContractorService(IRepository<Vendor> vendorRepo)
+        public ContractorService(IRepository<Vendor> vendorRepo, IVendorListUS vendorListUS)
         {
             this._vendorRepo = vendorRepo;
+            this._vendorListUS = vendorListUS;
+            this._vendorReader = new Reader<Vendor>(vendorRepo);
         }
 
         public ContractorService(string zenreRoClientConnectionString, string zenreRoCoreConnectionString)
@@ -59,11 +61,12 @@ namespace EasyLink.Core.ServiceLayer.Services
                 // empty ID set.
                 if (ccmData.Count > 0)
                 {
-                    using (var core_UnitOfWork = new CoreUnitOfWork(_zenreRoCoreConnectionString))
+                    using (var core_UnitOfWork = _zenreRoCoreConnectionString != null ? new CoreUnitOfWork(_zenreRoCoreConnectionString) : null)
                     {
-                        // The reader is rebuilt inside each using block because it is bound to a
-                        // unit of work that is disposed at the end of the call.
-                        this._vendorReader = new Reader<Vendor>(new Repository<Vendor>(core_UnitOfWork));
+                        // With a connection string the reader is rebuilt inside each using block
+                        // because it is bound to a unit of work that is disposed at the end of the call.
+                        if (core_UnitOfWork != null)
+                            this._vendorReader = new Reader<Vendor>(new Repository<Vendor>(core_UnitOfWork));
 
                         // Vendors linked to the client but not Active are left out, so the result
                         // can be shorter than the linked ID list.
@@ -113,9 +116,10 @@ namespace EasyLink.Core.ServiceLayer.Services
 
             if (ccmData.Count > 0)
             {
-                using (var core_UnitOfWork = new CoreUnitOfWork(_zenreRoCoreConnectionString))
+                using (var core_UnitOfWork = _zenreRoCoreConnectionString != null ? new CoreUnitOfWork(_zenreRoCoreConnectionString) : null)
                 {
-                    this._vendorReader = new Reader<Vendor>(new Repository<Vendor>(core_UnitOfWork));
+                    if (core_UnitOfWork != null)
+                        this._vendorReader = new Reader<Vendor>(new Repository<Vendor>(core_UnitOfWork));
 
                     var ContractorList = _vendorReader.Query()
                                                     .Filter(x => ccmData.Contains(x.ID) && x.Status == MenuItemStatus.Active)

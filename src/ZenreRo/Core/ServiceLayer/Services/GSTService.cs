@@ -27,8 +27,7 @@ namespace EasyLink.Core.ServiceLayer.Services
         readonly IList<int> _validCountries = new ReadOnlyCollection<int>(new List<int>() { 1, 2 });
 
         /// <summary>
-        /// Readers passed here are replaced inside each query method, so they are never used for
-        /// lookups.
+        /// The query methods read through the readers passed here, as no connection string is set.
         /// </summary>
         public GSTService(IReader<MenuCountryState> stateReader, IReader<vw_DALDEFENCountry> countryReader)
         {
@@ -93,9 +92,10 @@ namespace EasyLink.Core.ServiceLayer.Services
         {
             GSTByCountry result = new GSTByCountry();
 
-            using (var core_UnitOfWork = new CoreUnitOfWork(_EasyBuildConnectionString))
+            using (var core_UnitOfWork = _EasyBuildConnectionString != null ? new CoreUnitOfWork(_EasyBuildConnectionString) : null)
             {
-                this._countryReader = new Reader<vw_DALDEFENCountry>(new Repository<vw_DALDEFENCountry>(core_UnitOfWork));
+                if (core_UnitOfWork != null)
+                    this._countryReader = new Reader<vw_DALDEFENCountry>(new Repository<vw_DALDEFENCountry>(core_UnitOfWork));
 
                 var item = _countryReader.GetById(countryID);
 
@@ -114,9 +114,10 @@ namespace EasyLink.Core.ServiceLayer.Services
         {
             List<GSTByCountry> result = new List<GSTByCountry>();
 
-            using (var core_UnitOfWork = new CoreUnitOfWork(_EasyBuildConnectionString))
+            using (var core_UnitOfWork = _EasyBuildConnectionString != null ? new CoreUnitOfWork(_EasyBuildConnectionString) : null)
             {
-                this._countryReader = new Reader<vw_DALDEFENCountry>(new Repository<vw_DALDEFENCountry>(core_UnitOfWork));
+                if (core_UnitOfWork != null)
+                    this._countryReader = new Reader<vw_DALDEFENCountry>(new Repository<vw_DALDEFENCountry>(core_UnitOfWork));
 
                 var q = this._countryReader.Query().OrderBy(x=>x.ID);
                 result = (from x in q.List()
@@ -135,10 +136,13 @@ namespace EasyLink.Core.ServiceLayer.Services
         {
             List<GSTByState> result = new List<GSTByState>();
 
-            using (var core_UnitOfWork = new CoreUnitOfWork(_EasyBuildConnectionString))
+            using (var core_UnitOfWork = _EasyBuildConnectionString != null ? new CoreUnitOfWork(_EasyBuildConnectionString) : null)
             {
-                this._countryReader = new Reader<vw_DALDEFENCountry>(new Repository<vw_DALDEFENCountry>(core_UnitOfWork));
-                this._stateReader = new Reader<MenuCountryState>(new Repository<MenuCountryState>(core_UnitOfWork));
+                if (core_UnitOfWork != null)
+                {
+                    this._countryReader = new Reader<vw_DALDEFENCountry>(new Repository<vw_DALDEFENCountry>(core_UnitOfWork));
+                    this._stateReader = new Reader<MenuCountryState>(new Repository<MenuCountryState>(core_UnitOfWork));
+                }
                 // Inner join, so states whose country row is missing are left out and countries
                 // without states add nothing.
                 var q = from c in _countryReader.AsQueryable()
