@@ -2,7 +2,12 @@ using ClosedXML.Excel;
 using EasyLink.Client.DomainModel;
 using EasyLink.Core.Contracts.Request;
 using EasyLink.Core.DomainModel;
+using EasyLink.Core.Repositories;
+using EasyLink.Core.Repositories.CQRS;
+using EasyLink.Core.ServiceLayer.Entities;
+using EasyLink.Core.ServiceLayer.Services;
 using EasyLink.Core.ServiceLayer.Tasks.JobTemplate;
+using EasyLink.Core.ServiceLayer.UtilityServices;
 using EasyLink.Doc.DomainModel;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
@@ -92,6 +97,42 @@ namespace EasyLink.Core.ServiceLayer.Tests
 
             var listed = downloads().GetDownloads(new TemplateListModel { UserId = 4, Token = token }).Return.Single();
             Assert.Equal(("Acme", "Apr 2027", "Ann Lee", "Processed"), (listed.ClientCompanyName, listed.PeriodName, listed.InsertedByName, listed.StatusName));
+        }
+
+        [Fact]
+        public async Task The_injected_constructors_take_a_workbook_through_the_same_flow()
+        {
+            using var core = new CoreUnitOfWork(db.Core);
+            using var doc = new EasyLink.Doc.Repositories.DocUnitOfWork(db.Doc);
+            using var client = new EasyLink.Client.Repositories.ClientUnitOfWork(db.Client);
+            var auth = new AuthorizationUS(db.Core);
+            var jtdES = new JobTemplateDownloadES(new Repository<JobTemplateDownload>(core));
+            var jtES = new JobTemplateES(new Repository<EasyLink.Core.DomainModel.JobTemplate>(core));
+            var rfReader = new EasyLink.Doc.Repositories.CQRS.Reader<ReportFile>(new EasyLink.Doc.Repositories.Repository<ReportFile>(doc));
+            var rfWriter = new EasyLink.Doc.Repositories.CQRS.Writer<ReportFile>(new EasyLink.Doc.Repositories.Repository<ReportFile>(doc));
+            var ccReader = new Reader<ClientCompany>(new Repository<ClientCompany>(core));
+            var jtpReader = new Reader<JobTemplatePeriod>(new Repository<JobTemplatePeriod>(core));
+            var jtypeReader = new Reader<MenuDALDEFENJobType>(new Repository<MenuDALDEFENJobType>(core));
+            var locationReader = new EasyLink.Client.Repositories.CQRS.Reader<ClientCompanyLocation>(new EasyLink.Client.Repositories.Repository<ClientCompanyLocation>(client));
+            var jtReqUS = new JobTemplateRequestUS(ccReader, jtpReader);
+            var conService = new ContractorService(new Repository<Vendor>(core), new VendorListUS(db.Client, db.Core));
+            var download = new DownloadTS(locationReader, new Writer<JobTemplateDownload>(new Repository<JobTemplateDownload>(core)), jtdES, jtES, jtpReader, jtypeReader, ccReader,
+                new JobTemplateUS(jtES), jtReqUS, rfReader, new ReportFileUS(rfReader), auth, conService);
+            var request = new TokenModel { UserId = 4, Token = token };
+
+            var dl = download.GetTemplate(new TemplateModel { ClientCompanyId = 10, PeriodId = 2, JobTypes = new List<int> { 1, 2 }, UserId = 4, Token = token }).Return;
+            var filled = fill(dl.bytes, new object[] { 6, null, null, new DateTime(2027, 4, 10) }, new object[] { 7, "Gutter cleaning", "Summer", new DateTime(2027, 4, 5), "Blue Co" });
+            Assert.True(new UploadTS(rfWriter, jtdES, auth, core).Upload(file(filled)).Return.Status);
+            Assert.Equal(Status.Complete, status());
+            var validate = new ValidateTS(jtdES, rfReader, rfWriter, auth, ccReader, jtReqUS, jtpReader, conService, new LogService(db.Core), core);
+            Assert.True((await validate.ValidateBatch(request)).Return.Status);
+            Assert.Equal(Status.Validated, status());
+            var process = new ProcessTS(jtdES, rfReader, rfWriter, jtypeReader, locationReader, jtES, new JobTemplateBatcherUS(jtES), auth, core);
+            Assert.True((await process.ProcessBatch(request)).Return.Status);
+            Assert.Equal(Status.Processed, status());
+            Assert.Equal(2, db.InCore(x => x.Set<EasyLink.Core.DomainModel.JobTemplate>().Count(t => t.PeriodId == 2)));
+            var file3 = download.GetTemplateFile(new TemplateFileModel { Id = db.InCore(x => x.Set<JobTemplateDownload>().Single().ID), TypeId = 3 }).Return;
+            Assert.Equal("File Not Available", file3.ErrorMessages["Download Error"]);
         }
 
         [Fact]

@@ -219,7 +219,7 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
         public IResult<JobTemplateDownload> GetTemplateFile(TemplateFileModel requestModel)
         {
             JobTemplateDownload jtd = new JobTemplateDownload();
-            var downloadRecord = _jtdRepo.Query().Where(x => x.ID == requestModel.Id).FirstOrDefault();
+            var downloadRecord = _jtdES.GetQueryByID(requestModel.Id).FirstOrDefault();
 
             if (downloadRecord != null)
             {

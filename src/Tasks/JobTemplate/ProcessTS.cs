@@ -63,15 +63,17 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
         private int _batchSize = 1;
         
         /// <summary>
-        /// Injected constructor. It never sets _vendorLister, so ProcessBatch on an instance built
-        /// this way fails when it reads the vendor list.
+        /// Injected constructor. The core unit of work is the one that jtdES and jtbUS write
+        /// through, so its commit saves their changes.
         /// </summary>
         public ProcessTS(IJobTemplateDownloadES jtdES, CQRS.IReader<ReportFile> reportReader, IWriter<ReportFile> rfWriter
                 , CQRS.IReader<MenuDALDEFENJobType> jobTypeReader
                 , CQRS.IReader<ClientCompanyLocation> ccLocationReader
                 , IJobTemplateES jtES , IJobTemplateBatcherUS jtbUS
-                , IAuthorizationUS authUS): base(authUS)
+                , IAuthorizationUS authUS, ICoreUnitOfWork coreUnitOfWork): base(authUS)
         {
+            _core_UnitOfWork = coreUnitOfWork;
+            _vendorLister = new VendorList();
             _reportReader = reportReader;
             _jtdES = jtdES;
             _rfWriter = rfWriter;

@@ -69,15 +69,17 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
 
         /// <summary>
         /// Injected constructor. _vendorLister is not set here, but ValidateBatch does not read it.
+        /// The core unit of work is the one that jtdES writes through.
         /// </summary>
         public ValidateTS(IJobTemplateDownloadES jtdES, CQRS.IReader<ReportFile> reportReader, IWriter<ReportFile> rfWriter
                 , IAuthorizationUS authUS
                 , CQRS.IReader<ClientCompany> ccReader
                 , IJobTemplateRequestUS jtReqUS
                 , CQRS.IReader<JobTemplatePeriod> jtpReader
-                , IContractorService conService, ILogService logService)
+                , IContractorService conService, ILogService logService, ICoreUnitOfWork coreUnitOfWork)
             : base(authUS)
         {
+            _core_UnitOfWork = coreUnitOfWork;
             _reportReader = reportReader;
             _jtdES = jtdES;
             _rfWriter = rfWriter;

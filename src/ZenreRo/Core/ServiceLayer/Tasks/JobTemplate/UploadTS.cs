@@ -42,12 +42,13 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
         private dtoMapper _dtoMapper;
 
         /// <summary>
-        /// With this constructor the unit-of-work fields stay null, so Upload reaches
-        /// _core_UnitOfWork only through a null reference.
+        /// The core unit of work is the one that jtdES writes through, so its commit saves the
+        /// status change.
         /// </summary>
-        public UploadTS(IWriter<ReportFile> rfWriter, IJobTemplateDownloadES jtdES, IAuthorizationUS authUS)
+        public UploadTS(IWriter<ReportFile> rfWriter, IJobTemplateDownloadES jtdES, IAuthorizationUS authUS, ICoreUnitOfWork coreUnitOfWork)
             : base(authUS)
         {
+            _core_UnitOfWork = coreUnitOfWork;
             _jtdES = jtdES;
             _rfWriter = rfWriter;
             _dtoMapper = new dtoMapper();
