@@ -180,12 +180,14 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
                             dtoProc = _jtProcessor.Process();
                             if (dtoProc.Status)
                             {
-                                // If batching fails, no new status is set, so the upload keeps its
-                                // Processing status.
                                 JobTemplateBatcherUSResult jtbUSResult = _jtbUS.process(dtoProc.JobTemplates);
                                 if (jtbUSResult.status)
                                 {
                                     _jtdES.updateStatus(dl, EasyLink.Enum.JobTemplateDownloadStatus.Processed, DateTime.Now, requestModel.UserId);
+                                }
+                                else
+                                {
+                                    _jtdES.updateStatus(dl, EasyLink.Enum.JobTemplateDownloadStatus.FailedToProcess, DateTime.Now, requestModel.UserId);
                                 }
                             }
                             else
