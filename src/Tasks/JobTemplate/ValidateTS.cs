@@ -188,16 +188,16 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
                         {
                             var req = new TemplateModel();
                             // settings holds the JSON request the upload was made with;
-                            // ClientCompanyId picks the contractors to check against. An empty
-                            // value throws after the Validating commit, which leaves the upload
-                            // Validating.
+                            // ClientCompanyId picks the contractors to check against. An upload
+                            // without it fails validation.
                             if (!string.IsNullOrEmpty(dl.settings))
                             {
                                 req = JsonConvert.DeserializeObject<TemplateModel>(dl.settings);
                             }
                             else
                             {
-                                throw new Exception("ValidateTS, dl.settings empty");
+                                _jtdES.updateStatus(dl, EasyLink.Enum.JobTemplateDownloadStatus.FailedToValidate, DateTime.Now, requestModel.UserId);
+                                continue;
                             }
                             
                             EasyLink.Core.Excel.Validators.JobTemplate.settings jtSettings = new EasyLink.Core.Excel.Validators.JobTemplate.settings
