@@ -122,12 +122,15 @@ namespace EasyLink.Core.ServiceLayer.Contractor
                         Status = true
                     }).ToList();
 
-                    // The Status from AddRange is overwritten just below by the commit result.
+                    // Commits only when every row was added, like the check below.
                     rtn.Status = _ccmES.AddRange(addRows);
 
-                    IResult<int> _result = _client_unitOfWork.Commit();
+                    if (rtn.Status)
+                    {
+                        IResult<int> _result = _client_unitOfWork.Commit();
 
-                    rtn.Status = _result.Succeed;
+                        rtn.Status = _result.Succeed;
+                    }
 
                 }
                 else
