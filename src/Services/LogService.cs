@@ -50,9 +50,6 @@ namespace EasyLink.Core.ServiceLayer.Services
         /// <param name="ex">Exception to log</param>
         public void Log(LogParams logParams, Exception ex)
         {
-            // Because ex is typed Exception here, this picks the Exception overload of _LogTask
-            // even when a DbEntityValidationException is passed, so validation details are not
-            // appended.
             Task<IResult<int>> task = Task.Run(() => _LogTask(logParams, ex));
         }
 
@@ -100,14 +97,16 @@ namespace EasyLink.Core.ServiceLayer.Services
 
         private IResult<int> _LogTask(LogParams logParams, Exception ex)
         {
+            // A validation exception passed as Exception still gets its validation details.
+            if (ex is DbEntityValidationException dbEx)
+                return _LogTask(logParams, dbEx);
             StringBuilder sb = new StringBuilder();
             sb.Append(_extractMessage(ex));
             return _writeLog(logParams, sb.ToString());
         }
 
         /// <summary>
-        /// Called only when the static type of the argument is DbEntityValidationException; it adds
-        /// each entity's property validation errors after the message chain.
+        /// Adds each entity's property validation errors after the message chain.
         /// </summary>
         private IResult<int> _LogTask(LogParams logParams, DbEntityValidationException ex)
         {
