@@ -153,7 +153,7 @@ namespace EasyLink.Core.ServiceLayer.Services
                     entry.ErrorMessage = "[logfailed] " + _extractMessage(ex);
                     // Context fields are cleared on the fallback entry, since bad values there may
                     // be what made the first save fail.
-                    entry.DALDEFENApplicationID = 1; // log directly to EasyLink
+                    entry.DALDEFENApplicationID = _easyLink; // log directly to EasyLink
                     entry.AuthenticationError = false;
                     entry.JobID = null;
                     entry.SessionID = null;
