@@ -116,8 +116,8 @@ namespace EasyLink.Core.ServiceLayer.Contractor
                     // Add to client database of new rows
                     var addRows = filterData.Select(x => new ContractorClientMapping
                     {
-                        ClientCompanyID = (int)x.clientCompanyId,
-                        VendorID = (int)x.vendorId,
+                        ClientCompanyID = x.clientCompanyId,
+                        VendorID = x.vendorId,
                         InsertedByDate = trDate,
                         Status = true
                     }).ToList();
@@ -158,8 +158,8 @@ namespace EasyLink.Core.ServiceLayer.Contractor
                     // Add to client database of new rows
                     var addRows = jvData.Select(x => new ContractorClientMapping
                     {
-                        ClientCompanyID = (int)x.clientCompanyId,
-                        VendorID = (int)x.vendorId,
+                        ClientCompanyID = x.clientCompanyId,
+                        VendorID = x.vendorId,
                         InsertedByDate = trDate,
                         Status = true
                     }).ToList();
