@@ -54,8 +54,7 @@ namespace EasyLink.Core.ServiceLayer.Services
             // database.
             if (requestModel.ClientCompanyId > 0)
             {
-                List<int> ccmData = new List<int>();
-                ccmData = _vendorListUS.getListByClient(requestModel.ClientCompanyId);
+                List<int> ccmData = _vendorListUS.getListByClient(requestModel.ClientCompanyId);
 
                 // An empty vendor list skips the query, so no Contains filter is built over an
                 // empty ID set.
@@ -111,8 +110,7 @@ namespace EasyLink.Core.ServiceLayer.Services
         private List<Tuple<int,string>> getTupleData(int clientCompanyId)
         {
             List<Tuple<int, string>> result = new List<Tuple<int, string>>();
-            List<int> ccmData = new List<int>();
-            ccmData = _vendorListUS.getListByClient(clientCompanyId);
+            List<int> ccmData = _vendorListUS.getListByClient(clientCompanyId);
 
             if (ccmData.Count > 0)
             {

@@ -40,7 +40,7 @@ namespace EasyLink.Core.ServiceLayer.Services
             Exception ex = new Exception(logParams.Message);
             // Fire and forget: the task is never awaited, so the caller gets no result, and a
             // failure in the task is not seen by the caller.
-            Task<IResult<int>> task = Task.Run(() => _LogTask(logParams, ex));
+            Task.Run(() => _LogTask(logParams, ex));
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace EasyLink.Core.ServiceLayer.Services
         /// <param name="ex">Exception to log</param>
         public void Log(LogParams logParams, Exception ex)
         {
-            Task<IResult<int>> task = Task.Run(() => _LogTask(logParams, ex));
+            Task.Run(() => _LogTask(logParams, ex));
         }
 
         /// <summary>

@@ -146,13 +146,12 @@ namespace EasyLink.Core.ServiceLayer.Services
                 InsertedDate = DateTime.Now
             };
 
-            var haz = cache;
-            UpdateFromPayload(haz, payload);
+            UpdateFromPayload(cache, payload);
 
             using (var uow = new CoreUnitOfWork(_settings.EasyLinkConnectionString))
             {
                 _daldefenHazardWriter = new Writer<EHASWMSHazardCache>(new Repository<EHASWMSHazardCache>(uow));
-                _daldefenHazardWriter.Add(haz);
+                _daldefenHazardWriter.Add(cache);
                 return _daldefenHazardWriter.UnitOfWork.Commit();
             }
         }
@@ -220,7 +219,7 @@ namespace EasyLink.Core.ServiceLayer.Services
                             {
                                 // Each delete commits on its own. A failure partway leaves earlier
                                 // deletes in place and makes the method return false.
-                                var hr = Delete(id);
+                                Delete(id);
                             }
                         }
                     }

@@ -312,16 +312,14 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
                 jobBatchRequestModel.UserId = requestModel.UserId;
 
                 //---Call the API to process the templates --------
-                DTO.Base dtoSJ = new DTO.Base();
-                dtoSJ = await _internalServiceClientHelper.postContent(jobBatchRequestModel, _request, jobBatchRequestModel.ApplicationID, "api/HomeSchedule/AddBatch").ConfigureAwait(false);
+                DTO.Base dtoSJ = await _internalServiceClientHelper.postContent(jobBatchRequestModel, _request, jobBatchRequestModel.ApplicationID, "api/HomeSchedule/AddBatch").ConfigureAwait(false);
 
                 if (dtoSJ.Status)
                 {
-                    JobTemplateCreateResult dtoRes = new JobTemplateCreateResult();
                     // The job results are assumed to be in the first return object. If the service
                     // reports success with no return objects, FirstOrDefault yields null and this
                     // line throws.
-                    dtoRes = JsonConvert.DeserializeObject<JobTemplateCreateResult>
+                    JobTemplateCreateResult dtoRes = JsonConvert.DeserializeObject<JobTemplateCreateResult>
                              ( dtoSJ.ReturnObjects.FirstOrDefault().Value.ToString() );
                     // A failed commit adds an error, so it shows up in the errors the caller merges.
                     dto.Status = processJobResults(dtoRes);

@@ -191,8 +191,7 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
 
         private EasyLink.Core.Excel.Providers.JobTemplate.settings getProviderSettings(Core.Contracts.Request.TemplateModel requestModel)
         {
-            IList<ClientCompanyLocation> locations = new List<ClientCompanyLocation>();
-            locations = _ccLocationReader.Query().Filter(x => x.ClientCompanyId == requestModel.ClientCompanyId).List();
+            IList<ClientCompanyLocation> locations = _ccLocationReader.Query().Filter(x => x.ClientCompanyId == requestModel.ClientCompanyId).List();
             JobTemplatePeriod period = _jtpReader.Query().Filter(x => x.ID == requestModel.PeriodId).Single();
             JobTemplateUSResult jtu = _jtUS.getJobTemplates(requestModel.PeriodId, requestModel.ClientCompanyId);
             var jobTypes = _jtypeReader.Query().Filter(x => requestModel.JobTypes.Contains(x.ID)).List().Select(x =>

@@ -143,13 +143,13 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
                             result.ErrorMessages.Add("Binary Save Error", "The Uploaded file could not be saved to the database");
                             // Rolling back discards the pending Complete status so the download is
                             // not marked finished without a stored file.
-                            var commitResult = _core_UnitOfWork.Rollback().Succeed;
+                            _core_UnitOfWork.Rollback();
                         }
                     }
                     else
                     {
                         result.ErrorMessages.Add("Template Ref Error", "The Uploaded Template could not be found");
-                        var commitResult = _core_UnitOfWork.Rollback().Succeed;
+                        _core_UnitOfWork.Rollback();
                     }
                 }
                 else
