@@ -127,9 +127,9 @@ namespace EasyLink.Core.ServiceLayer.Contractor
 
                     if (rtn.Status)
                     {
-                        IResult<int> _result = _client_unitOfWork.Commit();
+                        IResult<int> result = _client_unitOfWork.Commit();
 
-                        rtn.Status = _result.Succeed;
+                        rtn.Status = result.Succeed;
                     }
 
                 }
@@ -175,8 +175,8 @@ namespace EasyLink.Core.ServiceLayer.Contractor
             {
                 // Saves only when the earlier step reported success, so a failed AddRange writes
                 // nothing.
-                IResult<int> _result = _client_unitOfWork.Commit();
-                rtn.Status = _result.Succeed;
+                IResult<int> result = _client_unitOfWork.Commit();
+                rtn.Status = result.Succeed;
             }
 
 

@@ -347,12 +347,12 @@ namespace EasyLink.Core.ServiceLayer.Tasks.JobTemplate
             // Every location is read into memory on each call, not just the ones the templates
             // reference, so the cost grows with the size of the location table rather than with
             // the batch.
-            var _centres = _ccLocationReader.Query().List().Select(x => new { x.ID, x.Address, x.CentreManager, x.EmailAddress, x.Phone, x.CentreCode, x.Postcode, x.SuburbId }).ToList();
+            var centres = _ccLocationReader.Query().List().Select(x => new { x.ID, x.Address, x.CentreManager, x.EmailAddress, x.Phone, x.CentreCode, x.Postcode, x.SuburbId }).ToList();
             string jobPrefix = "G8";
 
             foreach (EasyLink.Core.DomainModel.JobTemplate jt in templates)
             {
-                var centre = _centres.Where(x => x.ID == jt.LocationId).FirstOrDefault();
+                var centre = centres.Where(x => x.ID == jt.LocationId).FirstOrDefault();
                 if (centre != null)
                 {
 
